@@ -1,6 +1,15 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+#region Handle Enum
+public enum PlantType
+{
+    Bush,
+    Crops,
+    Twig1
+}
+#endregion
+
 /// <summary>
 /// Per-plant settings: size ranges for the plant and for what grows on it, and the colour range its
 /// material is drawn from. Child renderers on layer 6 count as anchors.

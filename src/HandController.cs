@@ -1,6 +1,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+#region Handle Enum
+public enum HandType
+{
+    LeftHand,
+    RightHand
+}
+#endregion
+
 /*
 - Grasping an object by collision (closest object grasped)
 - Detection of a grasping pose

@@ -71,7 +71,7 @@ public class MenuController : MonoBehaviour
 
             if (button != null)
             {
-                if (this.handType is HandType.Left)
+                if (this.handType is HandType.LeftHand)
                 {
                     // The left hand reads the primary index trigger and the right hand the
                     // secondary; more than half-pressed counts as pressed.

@@ -3,6 +3,15 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+#region Handle Enum
+public enum Season
+{
+    Winter,
+    Spring,
+    Summer
+}
+#endregion
+
 
 /// <summary>
 /// Season changes are driven by the serialized season field. Update detects a change and calls

@@ -186,7 +186,7 @@ public class TeleportationCustom : MonoBehaviour {
 
 	private void DetermineHandPose() {
 
-		if (handType == HandType.LEFT_HAND)
+		if (handType == HandType.LeftHand)
 		{
 			is_A_pressed = OVRInput.Get(OVRInput.Button.Three);
 			// Pressed past half travel; this 0.5 threshold is also what the edge detection uses.
