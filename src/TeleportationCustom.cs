@@ -89,7 +89,7 @@ public class TeleportationCustom : MonoBehaviour {
 	private bool impactValid = true;
 	private VolumetricLines.VolumetricLineBehavior[] lineRenderers;
 	private bool rayType = true;
-	private bool rayActive = true;
+	private bool rayActive = false;
 
 	private bool teleportationAvailable = true;
 
