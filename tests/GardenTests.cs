@@ -5,7 +5,12 @@ using Xunit;
 
 public class GardenTests : Game
 {
-    readonly Rig rig = new Rig();
+    readonly Rig rig;
+
+    public GardenTests()
+    {
+        rig = new Rig();
+    }
 
     ContainerManager Container(string name, bool shovel)
     {

@@ -4,7 +4,12 @@ using Xunit;
 
 public class HandTests : Game
 {
-    readonly Rig rig = new Rig();
+    readonly Rig rig;
+
+    public HandTests()
+    {
+        rig = new Rig();
+    }
 
     static void Touch(HandController hand, GrabbableObject grabbable) => Send(hand, "OnTriggerEnter", grabbable.GetComponent<Collider>());
 

@@ -5,7 +5,7 @@ using Xunit;
 
 public class MenuTests : Game
 {
-    readonly Rig rig = new Rig();
+    readonly Rig rig;
     readonly MenuController menu;
     readonly Renderer screen;
     readonly AudioSource music;
@@ -13,6 +13,7 @@ public class MenuTests : Game
 
     public MenuTests()
     {
+        rig = new Rig();
         var fade = Make("FadeScreen", rig.scene).AddComponent<FadeScreenManager>();
         screen = fade.gameObject.AddComponent<MeshRenderer>();
         screen.sharedMaterial = Paint(0f, 0f, 0f);

@@ -5,7 +5,7 @@ using Xunit;
 
 public class PlantTests : Game
 {
-    readonly GameObject scene = new GameObject("Scene");
+    readonly GameObject scene;
     readonly GameObject prefabs;
     readonly GameObject bush;
     readonly GameObject wheat;
@@ -15,6 +15,7 @@ public class PlantTests : Game
 
     public PlantTests()
     {
+        scene = new GameObject("Scene");
         scene.SetActive(false);
         prefabs = Make("Prefabs", scene);
         prefabs.SetActive(false);

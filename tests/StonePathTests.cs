@@ -5,7 +5,7 @@ using Xunit;
 
 public class StonePathTests : Game
 {
-    readonly Rig rig = new Rig();
+    readonly Rig rig;
     readonly StonePath path;
     readonly ArmSwingDetector swing;
     readonly HandCollisionDetector leftHand;
@@ -13,6 +13,7 @@ public class StonePathTests : Game
 
     public StonePathTests()
     {
+        rig = new Rig();
         swing = rig.player.AddComponent<ArmSwingDetector>();
         swing.L_Hand = leftHand = rig.left.gameObject.AddComponent<HandCollisionDetector>();
         swing.R_Hand = rightHand = rig.right.gameObject.AddComponent<HandCollisionDetector>();

@@ -6,10 +6,11 @@ using Xunit;
 
 public class TeleportTests : Game
 {
-    readonly Rig rig = new Rig();
+    readonly Rig rig;
 
     public TeleportTests()
     {
+        rig = new Rig();
         GameObject terrain = Make("Ground", rig.scene);
         terrain.tag = "Terrain";
         terrain.transform.position = new Vector3(0f, -0.5f, 10f);
@@ -19,7 +20,7 @@ public class TeleportTests : Game
 
     static GameObject Marker(string name) => Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).SingleOrDefault(g => g.name == name + "(Clone)");
 
-    static VolumetricLineBehavior[] ShownLines() => Object.FindObjectsOfType<VolumetricLineBehavior>().Where(l => l.GetComponent<MeshRenderer>().enabled).ToArray();
+    static VolumetricLineBehavior[] ShownLines() => Object.FindObjectsOfType<VolumetricLineBehavior>().Where(l => l.name == "Line(Clone)" && l.GetComponent<MeshRenderer>().enabled).ToArray();
 
     [Fact]
     public void HoldingXDrawsAValidArcAndTheTriggerFadesAndMovesThePlayerToTheMarker()

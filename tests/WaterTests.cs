@@ -5,11 +5,12 @@ using Xunit;
 
 public class WaterTests : Game
 {
-    readonly GameObject scene = new GameObject("Scene");
+    readonly GameObject scene;
     readonly GameObject drop;
 
     public WaterTests()
     {
+        scene = new GameObject("Scene");
         scene.SetActive(false);
         GameObject prefabs = Make("Prefabs", scene);
         prefabs.SetActive(false);
