@@ -21,7 +21,8 @@ public class GrabbedHelpNote : MonoBehaviour
     {
         // The note is the first child, so this object needs at least one child.
         helpNote = transform.GetChild(0).gameObject;
-        helpNote.SetActive(false);
+        // Shown until the grab for DisappearWhenGrabbed, hidden until it otherwise.
+        helpNote.SetActive(condition == Condition.DisappearWhenGrabbed);
     }
 
     // Update is called once per frame

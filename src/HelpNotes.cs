@@ -144,6 +144,9 @@ public class HelpNotes : MonoBehaviour
                 }
                 else if (EyeSnap.GetEyesPlaced() == 2)
                 {
+                    // Drops the second eye notes still waiting to show, started on every frame
+                    // with one eye.
+                    StopAllCoroutines();
                     tooltip_golem_eyes_2.SetActive(false);
                     tooltip_gem_eyes_1.SetActive(false);
                     tooltip_gem_eyes_2.SetActive(false);
@@ -163,6 +166,7 @@ public class HelpNotes : MonoBehaviour
                 }
                 if(MouthGolem.IsGolemFed())
                 {
+                    StopAllCoroutines();
                     tooltip_golem_feed_2.SetActive(false);
                     state = State.end; 
                 }
