@@ -181,4 +181,28 @@ public class PlantTests : Game
         Assert.Equal(colours.Skip(2).Take(2), children.Select(c => c.fruitMaterialRangeFrom).Distinct().OrderBy(m => m.color.r));
         Assert.Equal(colours.Skip(6).Take(2), children.Select(c => c.fruitMaterialRangeTo).Distinct().OrderBy(m => m.color.r));
     }
+
+    [Fact]
+    public void SeedsGerminateOnStartOrWhenToldDuringPlay()
+    {
+        SeedTools Seed(string name)
+        {
+            var genes = Object.Instantiate(seed).GetComponent<SeedTools>();
+            genes.name = name;
+            genes.PlantPrefab = bush;
+            genes.FruitPrefab = apple;
+            return genes;
+        }
+        Seed("Early").germinateOnStart = true;
+        SeedTools late = Seed("Late");
+        scene.SetActive(true);
+        Host.Step(0.02f);
+        Assert.Single(Plants());
+        Host.Step(0.02f);
+        Assert.True(late != null);
+        late.germinate = true;
+        Host.Step(0.02f);
+        Assert.Equal(2, Plants().Length);
+        Assert.True(late == null);
+    }
 }
