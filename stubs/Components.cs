@@ -263,7 +263,6 @@ namespace UnityEngine
 
         public bool isPlaying => playing;
         public void Play() => playing = true;
-        public void Stop() => playing = false;
 
         public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
 
@@ -339,7 +338,6 @@ namespace UnityEngine
         }
 
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct RaycastHit
