@@ -94,14 +94,24 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material[] sharedMaterials = new Material[1];
+        Material[] slots = new Material[1];
         // Slots holding this renderer's own copies, made on the first read of material(s).
         bool[] owned = new bool[1];
 
+        public Material[] sharedMaterials
+        {
+            get { return slots; }
+            set
+            {
+                slots = (Material[])value.Clone();
+                owned = new bool[value.Length];
+            }
+        }
+
         public Material sharedMaterial
         {
-            get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
-            set { materials = new[] { value }; }
+            get { return slots.Length > 0 ? slots[0] : null; }
+            set { sharedMaterials = new[] { value }; }
         }
 
         public Material material
@@ -109,7 +119,7 @@ namespace UnityEngine
             get { return materials[0]; }
             set
             {
-                sharedMaterials[0] = value;
+                slots[0] = value;
                 owned[0] = false;
             }
         }
@@ -118,21 +128,17 @@ namespace UnityEngine
         {
             get
             {
-                for (int i = 0; i < sharedMaterials.Length; i++)
+                for (int i = 0; i < slots.Length; i++)
                 {
-                    if (!owned[i] && sharedMaterials[i] != null)
+                    if (!owned[i] && slots[i] != null)
                     {
-                        sharedMaterials[i] = new Material(sharedMaterials[i]) { name = sharedMaterials[i].name + " (Instance)" };
+                        slots[i] = new Material(slots[i]) { name = slots[i].name + " (Instance)" };
                         owned[i] = true;
                     }
                 }
-                return (Material[])sharedMaterials.Clone();
+                return (Material[])slots.Clone();
             }
-            set
-            {
-                sharedMaterials = (Material[])value.Clone();
-                owned = new bool[value.Length];
-            }
+            set { sharedMaterials = value; }
         }
 
         public Bounds bounds => new Bounds { center = transform.position };
