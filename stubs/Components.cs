@@ -378,9 +378,10 @@ namespace UnityEngine
                 }
                 Vector3 scale = box.transform.lossyScale;
                 Vector3 centre = box.transform.position + Vector3.Scale(box.center, scale);
-                Vector3 half = Vector3.Scale(box.size, scale) * 0.5f;
-                Vector3 min = centre - new Vector3(Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z));
-                Vector3 max = centre + new Vector3(Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z));
+                Vector3 size = Vector3.Scale(box.size, scale);
+                Vector3 half = new Vector3(Math.Abs(size.x), Math.Abs(size.y), Math.Abs(size.z)) * 0.5f;
+                Vector3 min = centre - half;
+                Vector3 max = centre + half;
                 float enter = float.NegativeInfinity;
                 float exit = float.PositiveInfinity;
                 Vector3 normal = Vector3.zero;
