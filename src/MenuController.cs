@@ -110,6 +110,11 @@ public class MenuController : MonoBehaviour
 
     public void TriggerSelectOption(GrabbableObject button)
     {
+        // A closing hand calls this from HandController too, so the lock is checked here.
+        if (!this.canSelect)
+        {
+            return;
+        }
         audioSelect.Play();
         // Both hands are locked so that a press during the fade cannot start a second scene load.
         this.canSelect = false;

@@ -37,9 +37,9 @@ public class MenuTests : Game
         return menu;
     }
 
-    GrabbableObject Option(string name)
+    GrabbableObject Option(string name, float x = 0f)
     {
-        GrabbableObject option = rig.Grabbable(name, new Vector3(0f, 1f, 2f));
+        GrabbableObject option = rig.Grabbable(name, new Vector3(x, 1f, 2f));
         option.menuSettings = true;
         option.selectedMaterial = selected;
         option.backgroundOption = Make("Background", option.gameObject);
@@ -51,6 +51,7 @@ public class MenuTests : Game
     public void AHeldTriggerOnTheTutorialOptionFadesOutAndLoadsTheTutorialOnce()
     {
         GrabbableObject option = Option("TutorialButton");
+        Option("PlayButton", 20f);
         rig.Activate();
         Run(0.06f);
         Assert.True(menu.audioOverButton.isPlaying);
@@ -68,6 +69,10 @@ public class MenuTests : Game
         Assert.InRange(music.volume, 0.35f, 0.45f);
         Assert.Null(SceneManager.GetActiveScene().name);
 
+        // The right hand closing on the Play option after the selection selects nothing.
+        Rig.Squeeze(HandType.RightHand, 1f, 1f);
+        Host.Step(0.02f);
+        Assert.False(menu.otherHandController.audioSelect.isPlaying);
         Run(1.6f);
         Assert.Equal(1f, screen.sharedMaterial.color.a);
         Assert.Equal(0f, music.volume);
