@@ -3,8 +3,8 @@ using UnityEngine;
 public class EyeSnap : MonoBehaviour
 {
     /// <summary>
-    /// Static, so every socket shares it and this class never resets it. Two placed eyes wake the
-    /// golem.
+    /// Static, so every socket shares it; each socket's Start sets it back to 0, as statics outlive
+    /// a scene load. Two placed eyes wake the golem.
     /// </summary>
     static int eyesPlaced = 0;
     bool eyePlaced = false;
@@ -21,6 +21,7 @@ public class EyeSnap : MonoBehaviour
     void Start()
     {
         audioSource = GetComponent<AudioSource>();
+        eyesPlaced = 0;
     }
 
     private void OnTriggerEnter(Collider other)
@@ -29,7 +30,11 @@ public class EyeSnap : MonoBehaviour
         if (other.CompareTag("GolemEye") && !eyePlaced)
         {
             grabbingHandType = other.GetComponent<GrabbableObject>().GetGrabbingHand();
-            StartCoroutine(HapticManager.PlayVibration(grabbingHandType, 0.25f, 0.6f, 0.6f));
+            // Only a hand holding the eye vibrates; a thrown eye has none.
+            if (other.GetComponent<GrabbableObject>().IsGrabbed())
+            {
+                StartCoroutine(HapticManager.PlayVibration(grabbingHandType, 0.25f, 0.6f, 0.6f));
+            }
 
             other.GetComponent<particlesManager>().destroyParticles();
             other.GetComponent<particlesManager>().destroyGemStone();

@@ -129,6 +129,8 @@ public class GolemEvents : MonoBehaviour
             timeElapsed += Time.deltaTime + 0.05f;
             yield return new WaitForSeconds(0.05f);
         }
+        // The loop stops a step short of 1, so the flower is set to its own scale at the end.
+        flower.localScale = goalScale;
         yield return null;
     }
 
@@ -199,6 +201,8 @@ public class GolemEvents : MonoBehaviour
             timeElapsed += Time.deltaTime + 0.1f;
             yield return new WaitForSeconds(0.1f);
         }
+        // The loop stops a step short of 1, so the mouth is set to its end position at the end.
+        mouthGolem.transform.localPosition = open ? mouthOpenLocalPosition : initialMouthPosition;
         yield return null;
     }
 
@@ -212,6 +216,8 @@ public class GolemEvents : MonoBehaviour
             timeElapsed += Time.deltaTime + 0.1f;
             yield return new WaitForSeconds(0.1f);
         }
+        // The loop stops a step short of 1, so the blend is finished here.
+        renderer.material.SetFloat("_Blend", 1f);
         yield return null;
     }
 }

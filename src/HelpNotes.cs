@@ -50,8 +50,14 @@ public class HelpNotes : MonoBehaviour
     /// </summary>
     private State state;
     /// <summary>
+    /// The delayed first note of the golem step under way (eyes, then feeding). The step's first
+    /// action stops it, so it cannot show a note that the action has hidden.
+    /// </summary>
+    private Coroutine delayedFirstNote;
+    /// <summary>
     /// Only the golem notes start hidden; the state machine shows them later. Every note's
-    /// billboard is aimed at the player camera, so each must have a VerticalBillboard child.
+    /// billboard is aimed at the player camera, so each must have a VerticalBillboard child; the
+    /// hidden ones are searched with their inactive children.
     /// </summary>
     private void Awake()
     {
@@ -77,10 +83,10 @@ public class HelpNotes : MonoBehaviour
         tooltip_golem_eyes_2.SetActive(false);
         tooltip_golem_feed_1.SetActive(false); 
         tooltip_golem_feed_2.SetActive(false);
-        tooltip_golem_eyes_1.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
-        tooltip_golem_eyes_2.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
-        tooltip_golem_feed_1.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
-        tooltip_golem_feed_2.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
+        tooltip_golem_eyes_1.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
+        tooltip_golem_eyes_2.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
+        tooltip_golem_feed_1.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
+        tooltip_golem_feed_2.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
 
         tooltip_gem_eyes_1.SetActive(true);
         tooltip_gem_eyes_2.SetActive(true);
@@ -121,7 +127,7 @@ public class HelpNotes : MonoBehaviour
                 if(MeltingIce.GetMeltedGolemIce() > 1 && tooltip_cavern_ice.active)
                 {
                     tooltip_cavern_ice.SetActive(false);
-                    StartCoroutine(DisplayNoteDelayed(4, tooltip_golem_eyes_1)); 
+                    delayedFirstNote = StartCoroutine(DisplayNoteDelayed(4, tooltip_golem_eyes_1)); 
                 }
                 if(MeltingIce.GetMeltedGemIce() > 1 && tooltip_ice_wall.active)
                 {
@@ -139,6 +145,10 @@ public class HelpNotes : MonoBehaviour
                 // after 3 s, and 2 ends this step.
                 if(EyeSnap.GetEyesPlaced() == 1)
                 {
+                    if (delayedFirstNote != null)
+                    {
+                        StopCoroutine(delayedFirstNote);
+                    }
                     tooltip_golem_eyes_1.SetActive(false);
                     StartCoroutine(DisplayNoteDelayed(3, tooltip_golem_eyes_2));
                 }
@@ -151,7 +161,7 @@ public class HelpNotes : MonoBehaviour
                     tooltip_gem_eyes_1.SetActive(false);
                     tooltip_gem_eyes_2.SetActive(false);
                     // The feeding hint waits 15 s after both eyes are placed.
-                    StartCoroutine(DisplayNoteDelayed(15, tooltip_golem_feed_1)); 
+                    delayedFirstNote = StartCoroutine(DisplayNoteDelayed(15, tooltip_golem_feed_1)); 
                     state = State.wait_for_golem_feed; 
                 }
                 break;  
@@ -160,6 +170,10 @@ public class HelpNotes : MonoBehaviour
                 // note with the second after 3 s.
                 if(!MouthGolem.IsGolemFed() && MouthGolem.GetFruitsEaten() > 0)
                 {
+                    if (delayedFirstNote != null)
+                    {
+                        StopCoroutine(delayedFirstNote);
+                    }
                     tooltip_golem_feed_1.SetActive(false);
                     StartCoroutine(DisplayNoteDelayed(3, tooltip_golem_feed_2));
 

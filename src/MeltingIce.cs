@@ -5,7 +5,7 @@ using UnityEngine.Playables;
 
 /// <summary>
 /// Ice block that melts when touched by a lit torch. The melted counters are static: they are
-/// shared by every block and never reset here, so they keep their values across scene reloads.
+/// shared by every block, and each block's Start sets them back, as statics outlive a scene load.
 /// </summary>
 public class MeltingIce : MonoBehaviour
 {
@@ -19,6 +19,8 @@ public class MeltingIce : MonoBehaviour
     {
 
         renderer = GetComponent<Renderer>(); 
+        golemIceMelted = 0;
+        gemIceMelted = 0;
         
 
     }

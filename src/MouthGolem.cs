@@ -3,8 +3,8 @@ using UnityEngine;
 public class MouthGolem : MonoBehaviour
 {
     /// <summary>
-    /// The count and mouthFull are static: every mouth shares them, and this class never resets
-    /// them.
+    /// The count and mouthFull are static: every mouth shares them, and each mouth's Start sets them
+    /// back, as statics outlive a scene load.
     /// </summary>
     static int fruitPlaced = 0;
 
@@ -23,6 +23,8 @@ public class MouthGolem : MonoBehaviour
     void Start()
     {
         audioSource = GetComponent<AudioSource>();
+        fruitPlaced = 0;
+        mouthFull = false;
     }
 
     private void OnTriggerEnter(Collider other)
@@ -34,7 +36,9 @@ public class MouthGolem : MonoBehaviour
             {
                 GrabbableObject grabbedObject = other.gameObject.GetComponent<GrabbableObject>();
 
-                // Finds which hand holds the object so it can be released and that hand vibrated.
+                // Finds which hand holds the object so it can be released and that hand vibrated;
+                // none does when it was thrown in.
+                grabbingHand = null;
                 if (handR.GetGrabbedObject() == grabbedObject)
                 {
                     grabbingHand = handR;
@@ -48,12 +52,18 @@ public class MouthGolem : MonoBehaviour
 
                 // The object is released and dropped from both hands' candidate lists before it is
                 // deactivated, so no hand keeps a reference to it.
-                grabbingHand.ReleaseObject(false);
+                if (grabbingHand != null)
+                {
+                    grabbingHand.ReleaseObject(false);
+                }
                 handL.removeFromGrabbableCandidates(grabbedObject);
                 handR.removeFromGrabbableCandidates(grabbedObject);
                 other.gameObject.SetActive(false);
                 audioSource.Play();
-                StartCoroutine(HapticManager.PlayVibration(grabbingHandType, 0.25f, 0.6f, 0.6f));
+                if (grabbingHand != null)
+                {
+                    StartCoroutine(HapticManager.PlayVibration(grabbingHandType, 0.25f, 0.6f, 0.6f));
+                }
 
                 fruitPlaced++;
                 // An equality test. With fruitsNeeded 3, the third fruit fills the mouth, and

@@ -93,6 +93,7 @@ public class SeasonsManager : MonoBehaviour
         }
         else if (season == Season.Summer)
         {   
+            summerParticles.SetActive(true);
             StartCoroutine(ChangeSkybox(summerSkybox, 8.0f));
             StartCoroutine(SmoothLightAndMusicTransition(springLight.GetComponent<Light>(), this.summerLight.GetComponent<Light>(), springMusic, summerMusic, 16f));
         }
@@ -109,9 +110,14 @@ public class SeasonsManager : MonoBehaviour
 
     IEnumerator FadeSnow(float transitionTime = 4f)
     {
+        // Kept to be given back once the snow is off, so that it falls again the next winter.
+        bool originLoop = this.snowParticlesSystem.loop;
+        float originEmissionRate = this.snowParticlesSystem.emissionRate;
         this.snowParticlesSystem.loop = false;
         this.snowParticlesSystem.emissionRate = 0;
         ParticleSystem.ColorOverLifetimeModule col = this.snowParticlesSystem.colorOverLifetime;
+        bool originColorEnabled = col.enabled;
+        ParticleSystem.MinMaxGradient originColor = col.color;
         col.enabled = true;
         float timeElapsed = 0;
         while (timeElapsed <= transitionTime)
@@ -128,13 +134,18 @@ public class SeasonsManager : MonoBehaviour
             yield return new WaitForSeconds(0.05f);
         }
         this.snowParticlesSystem.gameObject.active = false; 
+        this.snowParticlesSystem.loop = originLoop;
+        this.snowParticlesSystem.emissionRate = originEmissionRate;
+        col.enabled = originColorEnabled;
+        col.color = originColor;
         yield return null; 
     }
 
     /// <summary>
     /// The light blends linearly over the whole time. The music crossfades in two halves: the old
     /// track fades out, then the new one fades in. For example, over 16 s the old track is at 50%
-    /// at 4 s and the new track at 50% at 12 s.
+    /// at 4 s and the new track at 50% at 12 s. The old track is then turned off with its volume
+    /// given back, so it fades in to that volume when its season returns.
     /// </summary>
     IEnumerator SmoothLightAndMusicTransition(Light startLight, Light endLight, AudioSource startMusic, AudioSource endMusic, float transitionTime = 6f)
     {
@@ -169,6 +180,8 @@ public class SeasonsManager : MonoBehaviour
             timeElapsed += Time.deltaTime;
             yield return new WaitForEndOfFrame(); 
         }
+        startMusic.gameObject.active = false;
+        startMusic.volume = originVolumeStartMusic;
         yield return null;
     }
 

@@ -10,6 +10,7 @@ public class SilexDetection : MonoBehaviour
     AudioSource audioFireStart;
 
     bool fireStarted = false;
+    bool fireStarting = false;
     // Start is called before the first frame update
     void Start()
     {
@@ -40,7 +41,12 @@ public class SilexDetection : MonoBehaviour
 
     public void StartFire()
     {
-        // fireStarted is not checked, so each qualifying strike replays the whole sequence.
+        // The sequence runs once: strikes while the fire is starting or lit start nothing.
+        if (fireStarting)
+        {
+            return;
+        }
+        fireStarting = true;
         StartCoroutine(FireStarting());
     }
 

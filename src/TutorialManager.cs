@@ -56,8 +56,8 @@ public class TutorialManager : MonoBehaviour
     void Start()
     {
         tooltip_grab.SetActive(true);
-        // Every tip is pointed at the camera here, even the ones starting hidden, so they face the
-        // player once shown.
+        // Every tip is pointed at the camera here, even the ones starting hidden (searched with
+        // their inactive children), so they face the player once shown.
         tooltip_grab.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
 
         tooltip_distanceGrab.SetActive(true);
@@ -70,30 +70,30 @@ public class TutorialManager : MonoBehaviour
         tooltip_shovel.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
 
         tooltip_breakSoil.SetActive(false);
-        tooltip_breakSoil.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
+        tooltip_breakSoil.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
 
 
         tooltip_dig.SetActive(false);
-        tooltip_dig.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
+        tooltip_dig.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
 
         tooltip_seed.SetActive(false);
-        tooltip_seed.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
+        tooltip_seed.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
 
         tooltip_coverSeed.SetActive(false);
-        tooltip_coverSeed.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
+        tooltip_coverSeed.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
 
 
         tooltip_pitcher.SetActive(false);
-        tooltip_pitcher.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
+        tooltip_pitcher.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
 
         tooltip_fillPitcher.SetActive(false);
-        tooltip_fillPitcher.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
+        tooltip_fillPitcher.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
 
         tooltip_waterSeed.SetActive(false);
-        tooltip_waterSeed.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
+        tooltip_waterSeed.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
 
         tooltip_harvest.SetActive(false);
-        tooltip_harvest.GetComponentInChildren<VerticalBillboard>().lookAtTarget = camera;
+        tooltip_harvest.GetComponentInChildren<VerticalBillboard>(true).lookAtTarget = camera;
 
 
         signpostEnd.SetActive(false);

@@ -26,7 +26,9 @@ public class particlesManager : MonoBehaviour
     {
         
         GrabbableObject grab = gameObject.GetComponent<GrabbableObject>();
-        // Finds which hand holds this object so that only that hand releases it.
+        // Finds which hand holds this object so that only that hand releases it; none does when it
+        // was thrown.
+        grabbingHand = null;
         if (handR.GetGrabbedObject() == grab)
         {
             grabbingHand = handR;
@@ -35,7 +37,10 @@ public class particlesManager : MonoBehaviour
         {
             grabbingHand = handL;
         }
-        grabbingHand.ReleaseObject(false);
+        if (grabbingHand != null)
+        {
+            grabbingHand.ReleaseObject(false);
+        }
        
         // Removed from both hands' candidate lists so neither can target the deactivated stone.
         handL.removeFromGrabbableCandidates(grab);

@@ -91,5 +91,10 @@ public class FireTests : Game
         }
         Assert.False(level.ice[0].gameObject.activeSelf || level.ice[2].gameObject.activeSelf);
         Assert.True(level.ice[1].gameObject.activeSelf);
+
+        Host.Reset();
+        new MainLevel().Activate();
+        Host.Step(0.02f);
+        Assert.Equal(0, MeltingIce.GetMeltedGolemIce() + MeltingIce.GetMeltedGemIce());
     }
 }

@@ -34,8 +34,10 @@ public class GolemTests : Game
         Assert.True(sparkles == null);
         Assert.Equal(1, EyeSnap.GetEyesPlaced());
 
-        level.Hold(level.rig.right, level.gems[1]);
+        Run(0.3f);
         Send(level.sockets[1], "OnTriggerEnter", level.gems[1].GetComponent<Collider>());
+        Assert.False(level.gems[1].gameObject.activeSelf);
+        Assert.Equal((0f, 0f), OVRInput.GetControllerVibration(OVRInput.Controller.LTouch));
         Host.Step(0.02f);
         Run(1.45f);
         Assert.False(level.golem.winterToSpringParticles.isPlaying);
@@ -60,6 +62,13 @@ public class GolemTests : Game
         Assert.True(level.soilManager.enabled);
         Run(2.2f);
         Assert.Equal(level.golem.mouthOpenLocalPosition.y, level.mouth.transform.localPosition.y, 1);
+
+        Host.Reset();
+        MainLevel reloaded = new MainLevel();
+        reloaded.Activate();
+        Run(2f);
+        Assert.Equal(0, EyeSnap.GetEyesPlaced());
+        Assert.False(reloaded.golem.winterToSpringParticles.isPlaying);
     }
 
     [Fact]
@@ -78,8 +87,9 @@ public class GolemTests : Game
         Assert.True(eating.isPlaying);
         Assert.Equal((0.6f, 0.6f), OVRInput.GetControllerVibration(OVRInput.Controller.LTouch));
         Assert.False(MouthGolem.IsGolemFed());
-        level.Hold(level.rig.right, level.fruit[1]);
+        level.Hold(level.rig.left, level.fruit[2]);
         Send(level.mouth, "OnTriggerEnter", level.fruit[1].GetComponent<Collider>());
+        Assert.Equal(level.fruit[2], level.rig.left.GetGrabbedObject());
         Assert.True(MouthGolem.IsGolemFed());
         Assert.Equal(2, MouthGolem.GetFruitsEaten());
 
@@ -99,5 +109,11 @@ public class GolemTests : Game
         level.Hold(level.rig.left, level.fruit[2]);
         Send(level.mouth, "OnTriggerEnter", level.fruit[2].GetComponent<Collider>());
         Assert.True(level.fruit[2].gameObject.activeSelf);
+
+        Host.Reset();
+        new MainLevel().Activate();
+        Host.Step(0.02f);
+        Assert.False(MouthGolem.IsGolemFed());
+        Assert.Equal(0, MouthGolem.GetFruitsEaten());
     }
 }

@@ -22,8 +22,8 @@ public class HelpNoteTests : Game
         return tip;
     }
 
-    [Fact]
-    public void EachMainLevelNoteShowsUntilItsStepIsDoneAndAllAreHiddenOnceTheGolemIsFed()
+    // The main level with its HelpNotes, their notes named after their fields, and the silex tips.
+    static (MainLevel, GameObject[], GrabbedHelpNote[]) Level()
     {
         var level = new MainLevel();
         var help = Make("HelpNotes", level.rig.scene).AddComponent<HelpNotes>();
@@ -42,9 +42,24 @@ public class HelpNoteTests : Game
         help.tooltip_silex3 = silex[2];
         level.Activate();
         Host.Step(0.02f);
+        return (level, notes, silex);
+    }
+
+    static void MeltAll(MainLevel level, System.Collections.Generic.IEnumerable<MeltingIce> blocks)
+    {
+        foreach (MeltingIce block in blocks)
+        {
+            Send(block, "OnCollisionEnter", new Collision(level.torch.GetComponent<Collider>(), Vector3.zero));
+        }
+    }
+
+    [Fact]
+    public void EachMainLevelNoteShowsUntilItsStepIsDoneAndAllAreHiddenOnceTheGolemIsFed()
+    {
+        (MainLevel level, GameObject[] notes, GrabbedHelpNote[] silex) = Level();
         string Shown() => string.Join(",", notes.Where(n => n.activeSelf).Select(n => n.name));
         Assert.Equal("fire,torch,cavern_ice,ice_wall,gem_eyes_1,gem_eyes_2", Shown());
-        Assert.Equal(help.camera, notes[5].GetComponentInChildren<VerticalBillboard>(true).lookAtTarget);
+        Assert.Equal(level.rig.player.transform, notes[5].GetComponentInChildren<VerticalBillboard>(true).lookAtTarget);
 
         level.fire.StartFire();
         Run(1.54f);
@@ -53,16 +68,10 @@ public class HelpNoteTests : Game
         Send(level.lighter, "OnTriggerEnter", level.torch.GetComponent<Collider>());
         Host.Step(0.02f);
         Assert.Equal("cavern_ice,ice_wall,gem_eyes_1,gem_eyes_2", Shown());
-        foreach (MeltingIce block in level.ice.Take(2))
-        {
-            Send(block, "OnCollisionEnter", new Collision(level.torch.GetComponent<Collider>(), Vector3.zero));
-        }
+        MeltAll(level, level.ice.Take(2));
         Host.Step(0.02f);
         Assert.Equal("ice_wall,gem_eyes_1,gem_eyes_2", Shown());
-        foreach (MeltingIce block in level.ice.Skip(2))
-        {
-            Send(block, "OnCollisionEnter", new Collision(level.torch.GetComponent<Collider>(), Vector3.zero));
-        }
+        MeltAll(level, level.ice.Skip(2));
         Run(3.9f);
         Assert.Equal("gem_eyes_1,gem_eyes_2", Shown());
         Run(0.1f);
@@ -89,6 +98,31 @@ public class HelpNoteTests : Game
         Send(level.mouth, "OnTriggerEnter", level.fruit[1].GetComponent<Collider>());
         Run(4f);
         Assert.Equal("", Shown());
+    }
+
+    [Fact]
+    public void AFruitEatenBeforeTheFeedingNoteShowsDropsIt()
+    {
+        (MainLevel level, GameObject[] notes, _) = Level();
+        level.fire.StartFire();
+        Run(1.54f);
+        Send(level.lighter, "OnTriggerEnter", level.torch.GetComponent<Collider>());
+        MeltAll(level, level.ice);
+        Host.Step(0.02f);
+        foreach (int eye in new[] { 0, 1 })
+        {
+            level.Hold(level.rig.left, level.gems[eye]);
+            Send(level.sockets[eye], "OnTriggerEnter", level.gems[eye].GetComponent<Collider>());
+            Host.Step(0.02f);
+        }
+        level.Hold(level.rig.left, level.fruit[0]);
+        Send(level.mouth, "OnTriggerEnter", level.fruit[0].GetComponent<Collider>());
+        for (int frame = 0; frame < 800; frame++)
+        {
+            Host.Step(0.02f);
+            Assert.False(notes[6].activeSelf);
+        }
+        Assert.True(notes[7].activeSelf);
     }
 
     [Fact]

@@ -54,8 +54,7 @@ public class SeasonTests : Game
         Assert.InRange(seasons.winterMusic.volume, 0.4f, 0.8f);
         Switch(5f, seasons.springSkybox, 13f, seasons.springLight, seasons.springMusic, 0.8f);
         Assert.Equal(level.treeColours[1], tree.sharedMaterials[1]);
-        Assert.False(seasons.snowParticles.activeSelf);
-        Assert.Equal(0f, seasons.winterMusic.volume, 1);
+        Assert.False(seasons.snowParticles.activeSelf || seasons.winterMusic.gameObject.activeSelf);
 
         float ground = level.grass.transform.position.y;
         seasons.season = Season.Summer;
@@ -65,12 +64,14 @@ public class SeasonTests : Game
         Switch(8f, seasons.summerSkybox, 16f, seasons.summerLight, seasons.summerMusic, 0.6f);
         Assert.Equal(ground, level.grass.transform.position.y, 1);
         Assert.Equal(level.treeColours[2], tree.sharedMaterials[1]);
+        Assert.True(seasons.summerParticles.activeSelf);
 
         seasons.season = Season.Winter;
         Host.Step(0.05f);
         Assert.True(seasons.snowParticles.activeSelf && level.snowman.GetComponent<Renderer>().enabled);
         Assert.False(level.grass.GetComponent<Renderer>().enabled);
-        Switch(5f, seasons.winterSkybox, 10f, seasons.winterLight, seasons.summerMusic, 0f);
+        Switch(5f, seasons.winterSkybox, 10f, seasons.winterLight, seasons.winterMusic, 1f);
         Assert.Equal(level.treeColours[0], tree.sharedMaterials[1]);
+        Assert.True(snow.loop && snow.emissionRate == 10f && !snow.colorOverLifetime.enabled);
     }
 }
