@@ -143,19 +143,22 @@ public class GeneralParametersPlant : MonoBehaviour
             rangeTo = colorVariationTo;
         }
 
-        Material randomMat = new Material(RandomPlantMaterial(rangeFrom, rangeTo));
+        Material randomMat = RandomPlantMaterial(rangeFrom, rangeTo);
 
         MeshRenderer[] rends = GetComponentsInChildren<MeshRenderer>(false);
         foreach (MeshRenderer r in rends)
         {
             if (r.gameObject.layer != 6)
             { //not anchor layer
-                // Multi-slot Twig1 renderers keep slot 0. Slot 1 gets the shared colour and slot 2
-                // an independent draw.
+                // Multi-slot Twig1 renderers keep slot 0. Slot 1 gets the shared colour and slot 2,
+                // where there is one, an independent draw.
                 if (plantType == PlantType.Twig1 && r.materials.Length > 1)
                 {
                     r.materials[1].color = randomMat.color;
-                    r.materials[2].color = RandomPlantMaterial(rangeFrom, rangeTo).color;
+                    if (r.materials.Length > 2)
+                    {
+                        r.materials[2].color = RandomPlantMaterial(rangeFrom, rangeTo).color;
+                    }
                 }
                 else
                 {

@@ -15,13 +15,14 @@ public class PlantGenerator : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Only a warning. Plant type i is always placed at spawnPositions[i].
+        // Only a warning; plant types past the last spawn point are not placed. Plant type i is
+        // always placed at spawnPositions[i].
         if (spawnPositions.Length < plantType.Length)
         {
             print("WARNING : not enough spawn points");
         }
 
-        for (int i = 0; i < plantType.Length; i++)
+        for (int i = 0; i < plantType.Length && i < spawnPositions.Length; i++)
         {
             GeneratePlant(plantType[i], fruitType, spawnPositions[i]);
         }

@@ -19,6 +19,10 @@ public class PlantStartingSetGenerator : MonoBehaviour
 
     GameObject[] generatedPlants;
 
+    // One generator for both shuffles: two made back to back can share a time seed and give the
+    // same order.
+    System.Random rng = new System.Random();
+
     // Start is called before the first frame update
     void Start()
     {
@@ -33,7 +37,8 @@ public class PlantStartingSetGenerator : MonoBehaviour
             print("WARNING : not enough spawn points");
         }
 
-        for (int i = 0; i < plantsToGenerate; i++)
+        // Stops at the last spawn point when there are too few.
+        for (int i = 0; i < plantsToGenerate && i < spawnPositions.Length; i++)
         {
             // Each seed germinates immediately. Germinate destroys the seed object, so
             // generatedPlants holds the seeds, not the plants.
@@ -53,7 +58,6 @@ public class PlantStartingSetGenerator : MonoBehaviour
     /// </summary>
     GameObject[] Shuffle(GameObject[] array)
     {
-        System.Random rng = new System.Random();
         array = array.OrderBy(x => rng.Next()).ToArray();
         return array;
     }

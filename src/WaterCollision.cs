@@ -28,7 +28,7 @@ public class WaterCollision : MonoBehaviour
         // again.
         if (collision.collider.tag == "soil" && !darkenSoil.Contains(collision.gameObject))
         {
-            collision.collider.GetComponent<Renderer>().material = RandomColorVariation(collision.collider.GetComponent<Renderer>().material);
+            collision.collider.GetComponent<Renderer>().material = RandomColorVariation(collision.collider.GetComponent<Renderer>().sharedMaterial);
             darkenSoil.Add(collision.gameObject);
         }
     }

@@ -93,15 +93,21 @@ public class PlantTests : Game
     public void TheGeneratorGrowsEachPlantTypeWithFlowersWhereTheTagsAllowAndCropsGetTheirEquivalent()
     {
         var generator = Make("Generator", scene).AddComponent<PlantGenerator>();
-        generator.plantType = new[] { bush, wheat };
+        GameObject twig = Plant("Twig", PlantType.Twig1);
+        Material bark = Paint(0.3f, 0.2f, 0f);
+        twig.GetComponent<Renderer>().sharedMaterials = new[] { bark, Paint(1f, 1f, 1f) };
+        generator.plantType = new[] { bush, wheat, twig };
         generator.fruitType = flowers;
-        generator.spawnPositions = new[] { Make("Spawn0", scene).transform, Make("Spawn1", scene).transform };
+        generator.spawnPositions = new[] { Make("Spawn0", scene).transform, Make("Spawn1", scene).transform, Make("Spawn2", scene).transform };
         generator.spawnPositions[1].position = new Vector3(3f, 0f, 0f);
         scene.SetActive(true);
         Host.Step(0.02f);
 
         GeneralParametersPlant[] plants = Plants();
-        Assert.Equal(new[] { "Bush(Clone)", "Wheat(Clone)" }, plants.Select(p => p.name));
+        Assert.Equal(new[] { "Bush(Clone)", "Wheat(Clone)", "Twig(Clone)" }, plants.Select(p => p.name));
+        Material[] slots = plants[2].GetComponent<Renderer>().sharedMaterials;
+        Assert.Equal(bark.color, slots[0].color);
+        Assert.Equal(plants[2].material.color, slots[1].color);
         Assert.Empty(Grown(plants[0], "fruit"));
         Assert.Equal(new[] { "SmallFlowers(Clone)" }, Grown(plants[0], "flower"));
         Assert.Equal(new[] { "SmallFlowers(Clone)" }, Grown(plants[0], "Untagged"));
