@@ -169,9 +169,9 @@ public class HandController : MonoBehaviour
         // STATE MACHINE MODELING THE DIFFERENT POSE COMBINATION THAT AN AVATAR OR A HAND CAN HAVE 
         handle_controller_behavior();
 
-        // Runs every frame, not only on pose changes, and needs distanceGrabRaycast even when
-        // distanceGrabEnabled is false.
-        if (distanceGrabRaycast.IsActivated() && grabbableCandidates.Count != 0) 
+        // Runs every frame, not only on pose changes. Without distance grab the hand has no ray
+        // manager, so the ray checks below and in release and the grabbing queries are skipped.
+        if (distanceGrabEnabled && distanceGrabRaycast.IsActivated() && grabbableCandidates.Count != 0) 
         // if grab with distance is activated and the hand is partially open, 
         // but later on, the hand will wants to get in grabbing pose near an object 
         // then we deactivate raycast for a better user experience 
@@ -253,7 +253,7 @@ public class HandController : MonoBehaviour
             distanceGrabRaycast.ActivateRaycast();
         }
 
-        if (distanceGrabRaycast.IsActivated()) 
+        if (distanceGrabEnabled && distanceGrabRaycast.IsActivated()) 
         {
             if (hand_closed && grabbedObject == null)
             {
@@ -333,7 +333,10 @@ public class HandController : MonoBehaviour
         }
 
         // Releasing always ends any distance pull.
-        distanceGrabRaycast.DeactivateRaycast();
+        if (distanceGrabEnabled)
+        {
+            distanceGrabRaycast.DeactivateRaycast();
+        }
 
         if (grabbedObject.GetComponent<ContainerManager>() != null)
         {
@@ -486,11 +489,11 @@ public class HandController : MonoBehaviour
     }
 
     private bool IsDistanceGrabbing(){
-        return distanceGrabRaycast.IsActivated();
+        return distanceGrabEnabled && distanceGrabRaycast.IsActivated();
     }
 
     public bool IsGrabbing() {
         // An active ray counts as grabbing even when nothing is held.
-        return distanceGrabRaycast.IsActivated() || grabbedObject != null;
+        return (distanceGrabEnabled && distanceGrabRaycast.IsActivated()) || grabbedObject != null;
     }
 }

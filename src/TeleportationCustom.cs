@@ -209,9 +209,10 @@ public class TeleportationCustom : MonoBehaviour {
 	private void InitializeData(){
 		this.startPoint = referencePoint.position;
 		this.initialSpeed = referencePoint.up * parabolSize;
-		// The result is fed to Mathf.Sin as radians. Both the arc drawing and the hit test use it
-		// the same way, so they stay in agreement.
-		this.alpha = 90.0f - Vector3.Dot(referencePoint.up, Vector3.up); //Angle between Controller and Axe Z	
+		// In degrees, turned into radians for Mathf.Sin: the dot product moves it at most one
+		// degree off 90, so the launch speed stays within 0.02% of parabolSize whatever the aim.
+		// Both the arc drawing and the hit test use it the same way, so they stay in agreement.
+		this.alpha = (90.0f - Vector3.Dot(referencePoint.up, Vector3.up)) * Mathf.Deg2Rad; //Angle between Controller and Axe Z	
 	}
 
 	/// <summary>

@@ -18,6 +18,7 @@ public class HandTests : Game
     {
         GrabbableObject near = rig.Grabbable("Near", new Vector3(0.05f, 1f, 0f));
         GrabbableObject far = rig.Grabbable("Far", new Vector3(0.2f, 1f, 0f));
+        rig.right.distanceGrabEnabled = false;
         rig.Activate();
         Touch(rig.left, far);
         Touch(rig.left, near);

@@ -32,7 +32,7 @@ public class TeleportTests : Game
         GameObject marker = Marker("MarkerValid");
         Vector3 landing = marker.transform.position;
         Assert.Equal(0f, landing.y, 3);
-        Assert.True(landing.z > 5f);
+        Assert.Equal(11.11f, landing.z, 1);
         Assert.Equal(60, ShownLines().Length);
         Assert.All(ShownLines(), l => Assert.Equal(rig.valid, l.LineColor));
 
