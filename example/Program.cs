@@ -3,7 +3,7 @@ using StandIn;
 using UnityEngine;
 
 /// <summary>
-/// Plants a seed the way the game does (job 9): the seed, then soil, then water go into the bucket,
+/// Plants a seed the way the game does: the seed, then soil, then water go into the bucket,
 /// and plantSpawnDelay later a plant grows in a new bucket.
 /// </summary>
 public static class Program

@@ -369,7 +369,6 @@ public class HandController : MonoBehaviour
             grabbedObject.transform.parent = this.gameObject.transform;
         }
         else {
-            ///// NEW 1 : NO MORE PARENT FROM THE START
             // the fake parent of the hand was introduced, it helps bypassing the problem of not working grabbing system 
             // when the hand which is grabbing is teleportated in front of or hit by another object 
             grabbedObject.transform.parent = this.gameObject.transform.parent;
