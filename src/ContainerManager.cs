@@ -105,8 +105,6 @@ public class ContainerManager : MonoBehaviour
     /// </summary>
     private void OnTriggerExit(Collider other)
     {
-        GrabbableObject collidable_grob = other.GetComponent<GrabbableObject>();
-
         // Remove triggerable game object from container
         if (objectsInside.Contains(other))
             objectsInside.Remove(other);

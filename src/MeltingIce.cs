@@ -56,10 +56,9 @@ public class MeltingIce : MonoBehaviour
     IEnumerator Fade()
     {
         Color c = renderer.material.color;
-        var tempA = c.a; 
         // Alpha drops by 0.01 per frame; from an alpha of 1 that is about 100 frames before the
         // block is deactivated.
-        for (float alpha = tempA; alpha >= 0; alpha -= 0.01f)
+        for (float alpha = c.a; alpha >= 0; alpha -= 0.01f)
         {
             c.a = alpha;
             renderer.material.color = c;

@@ -24,8 +24,6 @@ public class PlayerDetector : MonoBehaviour
     {
         if (other.CompareTag("Player"))
         {
-            SilexCollision silex = other.GetComponentInChildren<SilexCollision>();
-           
             helpNote.SetActive(false);
         }
     }

@@ -61,6 +61,5 @@ public class SilexCollision : MonoBehaviour
         // frame oldPose is the zero vector, so the value can be large.
         velocity = (newPose - oldPose) / Time.deltaTime;
         oldPose = newPose;
-        newPose = transform.position;
     }
 }

@@ -43,10 +43,8 @@ public class WaterCollision : MonoBehaviour
     IEnumerator Fade()
     {
         Color colour = GetComponent<Renderer>().material.color;
-        float oldAlpha = colour.a;
-
         // Alpha drops 0.05 every 0.05 s. From alpha 1 that is about 20 steps, roughly one second.
-        for (float alpha = oldAlpha; alpha >= 0; alpha -= 0.05f)
+        for (float alpha = colour.a; alpha >= 0; alpha -= 0.05f)
         {
             colour.a = alpha;
             GetComponent<Renderer>().material.color = colour;
