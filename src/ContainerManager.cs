@@ -43,7 +43,7 @@ public class ContainerManager : MonoBehaviour
         {
             // The shovel measures its forward axis against world down instead of its up axis, and
             // uses a wider limit in IsAngleCritic.
-            this.angle = Vector3.Angle(transform.transform.forward, -Vector3.up);
+            this.angle = Vector3.Angle(transform.forward, -Vector3.up);
         }
 
         // As soon as the angle respects the given angle threshold, it will detect whether the order is to fill up, out or none of these 2

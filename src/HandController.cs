@@ -140,10 +140,10 @@ public class HandController : MonoBehaviour
             // balanced.
             if (previousBestGrabbable != bestGrabbable){
                 if (previousBestGrabbable != null){
-                    previousBestGrabbable.GetComponent<GrabbableObject>().RemoveHandNear();
+                    previousBestGrabbable.RemoveHandNear();
                 }
                 if (bestGrabbable !=null){
-                    bestGrabbable.GetComponent<GrabbableObject>().AddHandNear();
+                    bestGrabbable.AddHandNear();
                 }
             }
 
@@ -156,10 +156,10 @@ public class HandController : MonoBehaviour
 
                 if (previousGrabbable_FromDistance != grabbable_FromDistance){
                     if (previousGrabbable_FromDistance != null){
-                        previousGrabbable_FromDistance.GetComponent<GrabbableObject>().RemoveHandNear();
+                        previousGrabbable_FromDistance.RemoveHandNear();
                     }
                     if (grabbable_FromDistance !=null){
-                        grabbable_FromDistance.GetComponent<GrabbableObject>().AddHandNear();
+                        grabbable_FromDistance.AddHandNear();
                     }
                 }
             }

@@ -59,13 +59,13 @@ public class MenuController : MonoBehaviour
             {
                 if (previousButton != null)
                 {
-                    previousButton.GetComponent<GrabbableObject>().RemoveHandNear();
+                    previousButton.RemoveHandNear();
                 }
 
                 if (button != null)
                 {
                     audioOverButton.Play();
-                    button.GetComponent<GrabbableObject>().AddHandNear();
+                    button.AddHandNear();
                 }
             }
 

@@ -45,7 +45,7 @@ public class PitcherBehavior : MonoBehaviour
         if(grabbableComponent.IsGrabbed() && currentWaterLayer < layersOfWater.Length)
         {   
             
-            angleOfInterest = Vector3.Angle(transform.transform.forward, -Vector3.up);
+            angleOfInterest = Vector3.Angle(transform.forward, -Vector3.up);
             // The spout is treated as open while the pitcher's forward axis is within 80° of
             // straight down.
             if (angleOfInterest >= 0f && angleOfInterest <= 80f)

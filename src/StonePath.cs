@@ -78,8 +78,8 @@ public class StonePath : MonoBehaviour
 
     void Start()
     {
-        startZone1 = stonePath[0].gameObject.GetComponent<StonePathStart>();
-        startZone2 = stonePath[stonePath.Length-1].gameObject.GetComponent<StonePathStart>();
+        startZone1 = stonePath[0].GetComponent<StonePathStart>();
+        startZone2 = stonePath[stonePath.Length-1].GetComponent<StonePathStart>();
 
         swingDetector = player.GetComponent<ArmSwingDetector>();
         character_controller = player.GetComponentInChildren<CharacterController>();

@@ -44,7 +44,7 @@ public class TeleportationCustom : MonoBehaviour {
 		// line renderers are instantiated & initialized
 		lineRenderers = new VolumetricLines.VolumetricLineBehavior[renderingPrecision];
 		for (int i = 0; i < lineRenderers.Length; i++){
-			GameObject obj = (GameObject) GameObject.Instantiate(lineRenderingType);
+			GameObject obj = GameObject.Instantiate(lineRenderingType);
 			lineRenderers[i] = (VolumetricLines.VolumetricLineBehavior)obj.GetComponent(typeof(VolumetricLines.VolumetricLineBehavior));
 			
 			lineRenderers[i].LineColor = renderingColorInvalid;
