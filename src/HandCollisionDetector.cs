@@ -28,11 +28,11 @@ public class HandCollisionDetector : MonoBehaviour
             armSwingManager.Inform(colliderBack, this);
         }
     }
-    public void Initialize(Collider collider_front, Collider colliderfback, 
+    public void Initialize(Collider collider_front, Collider collider_back, 
         ArmSwingDetector swingDetector)
     {
         colliderFront = collider_front;
-        colliderBack = colliderfback;
+        colliderBack = collider_back;
         armSwingManager = swingDetector;
     }
 }

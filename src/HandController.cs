@@ -279,14 +279,14 @@ public class HandController : MonoBehaviour
         // No candidates means no target, which drives the outline removal in Update.
         if (grabbableCandidates.Count == 0) return null;
 
-        float best_candidate = Vector3.Distance(transform.position, grabbableCandidates[0].transform.position);
+        float best_distance = Vector3.Distance(transform.position, grabbableCandidates[0].transform.position);
         GrabbableObject best_grabbable = grabbableCandidates[0];
 
         foreach (GrabbableObject candidate in grabbableCandidates) {
-            float new_candidate = Vector3.Distance(transform.position, candidate.transform.position);
+            float new_distance = Vector3.Distance(transform.position, candidate.transform.position);
 
-            if (new_candidate < best_candidate) {
-                best_candidate = new_candidate;
+            if (new_distance < best_distance) {
+                best_distance = new_distance;
                 best_grabbable = candidate;
             }
         }

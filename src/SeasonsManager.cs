@@ -201,7 +201,7 @@ public class SeasonsManager : MonoBehaviour
     /// is deactivated and the new one enabled at volume 0. For example, at t = 0.75 the new track
     /// is at 50%.
     /// </summary>
-    IEnumerator SmoothLMusicTransition(AudioSource startMusic, AudioSource endMusic, float transitionTime = 10f)
+    IEnumerator SmoothMusicTransition(AudioSource startMusic, AudioSource endMusic, float transitionTime = 10f)
     {
 
         float timeElapsed = 0;

@@ -342,21 +342,21 @@ public class TeleportationCustom : MonoBehaviour {
 		float currentTime = 0.0f;
 		float step = 0.1f;
 		Vector3 currentPosition = new Vector3(0.0f, 0.0f, 0.0f);
-		Vector3 previousPosition = new Vector3(0.0f, 0.0f, 0.0f);
+		Vector3 nextPosition = new Vector3(0.0f, 0.0f, 0.0f);
 
 		for(int i = 0; i < 20; i++){
 
 			currentPosition = startPoint + (initialSpeed * currentTime * Mathf.Sin(alpha)) - 0.5f * currentTime * currentTime * gravity;
-			previousPosition = startPoint + (initialSpeed * (currentTime+step) * Mathf.Sin(alpha)) - 0.5f * (currentTime+step) * (currentTime+step) * gravity;
+			nextPosition = startPoint + (initialSpeed * (currentTime+step) * Mathf.Sin(alpha)) - 0.5f * (currentTime+step) * (currentTime+step) * gravity;
 			
 			RaycastHit hit;
 
 			if(
 				Physics.Raycast(
 				currentPosition,
-				previousPosition - currentPosition,
+				nextPosition - currentPosition,
 				out hit,
-				Vector3.Distance(currentPosition, previousPosition)
+				Vector3.Distance(currentPosition, nextPosition)
 			))
 			{
 				
@@ -387,7 +387,7 @@ public class TeleportationCustom : MonoBehaviour {
 		}
 
 		impactValid = false;
-		return previousPosition;
+		return nextPosition;
 
 	}
 
