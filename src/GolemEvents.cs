@@ -84,7 +84,7 @@ public class GolemEvents : MonoBehaviour
             flowersTargetedScale.Add(new Vector3(flowers[i].localScale.x, flowers[i].localScale.y, flowers[i].localScale.z));
             // The scale is zeroed only after it is copied. Swapping these two lines would store
             // zero targets.
-            flowers[i].localScale = new Vector3(0f, 0f, 0f);
+            flowers[i].localScale = Vector3.zero;
         }
 
         // Get soil manager to toggle on later

@@ -25,8 +25,8 @@ public class PitcherBehavior : MonoBehaviour
         grabbableComponent = GetComponent<GrabbableObject>();
         waterTap = GetComponentInChildren<WaterTap>();
 
-        localForward = new Vector3(0.0f, 0.0f, 1.0f);
-        localRight = new Vector3(1.0f, 0.0f, 0.0f);
+        localForward = Vector3.forward;
+        localRight = Vector3.right;
 
         if (StartEmpty)
         {

@@ -341,8 +341,8 @@ public class TeleportationCustom : MonoBehaviour {
 
 		float currentTime = 0.0f;
 		float step = 0.1f;
-		Vector3 currentPosition = new Vector3(0.0f, 0.0f, 0.0f);
-		Vector3 nextPosition = new Vector3(0.0f, 0.0f, 0.0f);
+		Vector3 currentPosition = Vector3.zero;
+		Vector3 nextPosition = Vector3.zero;
 
 		for(int i = 0; i < 20; i++){
 

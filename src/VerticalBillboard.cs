@@ -7,7 +7,7 @@ public class VerticalBillboard : MonoBehaviour
     public Transform lookAtTarget;
 
 
-    public Vector3 distanceToObject = new Vector3(0.0f, 0.0f, 0.0f);
+    public Vector3 distanceToObject = Vector3.zero;
     public bool displayNearObject;
     public GameObject objectToFollow;
 
