@@ -171,7 +171,7 @@ public class HandController : MonoBehaviour
 
         // Runs every frame, not only on pose changes. Without distance grab the hand has no ray
         // manager, so the ray checks below and in release and the grabbing queries are skipped.
-        if (distanceGrabEnabled && distanceGrabRaycast.IsActivated() && grabbableCandidates.Count != 0) 
+        if (IsDistanceGrabbing() && grabbableCandidates.Count != 0) 
         // if grab with distance is activated and the hand is partially open, 
         // but later on, the hand will wants to get in grabbing pose near an object 
         // then we deactivate raycast for a better user experience 
@@ -253,7 +253,7 @@ public class HandController : MonoBehaviour
             distanceGrabRaycast.ActivateRaycast();
         }
 
-        if (distanceGrabEnabled && distanceGrabRaycast.IsActivated()) 
+        if (IsDistanceGrabbing()) 
         {
             if (hand_closed && grabbedObject == null)
             {
@@ -493,6 +493,6 @@ public class HandController : MonoBehaviour
 
     public bool IsGrabbing() {
         // An active ray counts as grabbing even when nothing is held.
-        return (distanceGrabEnabled && distanceGrabRaycast.IsActivated()) || grabbedObject != null;
+        return IsDistanceGrabbing() || grabbedObject != null;
     }
 }
